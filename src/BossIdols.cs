@@ -59,7 +59,7 @@ namespace BossIdols
     internal static class IdolDrops
     {
         // Boss prefabs paired with the tier of their idols, in progression order.
-        private static readonly (string Prefab, int Boss)[] Bosses =
+        private static readonly (string Prefab, int Tier)[] Bosses =
         {
             ("Eikthyr", 0),
             ("gd_king", 1), // The Elder
@@ -84,7 +84,7 @@ namespace BossIdols
             var max = Mathf.Max(min, BossIdols.MaxPerIdol.Value);
 
             var total = 0;
-            foreach (var (bossPrefab, boss) in Bosses)
+            foreach (var (bossPrefab, tier) in Bosses)
             {
                 var bossObject = ZNetScene.instance.GetPrefab(bossPrefab);
                 // Prefab or component may be missing from the scene; that boss is skipped with a
@@ -99,7 +99,7 @@ namespace BossIdols
                 var idols = new List<GameObject>();
                 // Each boss tier maps to one Weapon (Battle) and one Armor (Protection) upgrader
                 // prefab, e.g. tier 2 gives Upgrader2Weapon and Upgrader2Armor.
-                foreach (var idolPrefab in new[] { $"Upgrader{boss}Weapon", $"Upgrader{boss}Armor" })
+                foreach (var idolPrefab in new[] { $"Upgrader{tier}Weapon", $"Upgrader{tier}Armor" })
                 {
                     var idol = ZNetScene.instance.GetPrefab(idolPrefab);
                     if (idol) idols.Add(idol);
